@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+
+namespace BrisaLix.Tests
+{
+    public class GenClassTests
+    {
+        [Fact]
+        public void GetSlideCountCountsTheSlideList()
+        {
+            string folder = Decks.Folder();
+            Assert.Equal(3, new ptcommon().GetSlideCount(Decks.Make(folder + "\\three.pptx", Decks.Blank, Decks.Blank, Decks.Blank)));
+            Assert.Equal(0, new ptcommon().GetSlideCount(Decks.Make(folder + "\\none.pptx")));
+        }
+
+        [Fact]
+        public void CheckFlashObjectListsMoviesPerSlide()
+        {
+            string folder = Decks.Folder();
+            string deck = Decks.Make(folder + "\\deck.pptx", Decks.Blank, Decks.Flash("Movie1", folder + "\\intro.swf"), Decks.Blank);
+            string[][] movies = new GenClass { ErrorMessage = "failed" }.CheckFlashObject(deck);
+            Assert.Null(movies[0]);
+            Assert.Equal(new[] { "Movie1:" + folder + "\\intro.swf" }, movies[1]);
+            Assert.Null(movies[2]);
+        }
+
+        [Fact]
+        public void ProcessLiteVersionCopiesAndRelinksMedia()
+        {
+            string folder = Decks.Folder();
+            string media = Decks.Folder();
+            File.WriteAllText(media + "\\clip.wmv", "video");
+            File.WriteAllText(media + "\\voice.wav", "sound");
+            string project = Decks.Folder();
+            string deck = Decks.Make(folder + "\\deck.pptx", Decks.Media("Clip", media + "\\clip.wmv", false),
+                Decks.Media("Voice", media + "\\voice.wav", true));
+            byte[] before = File.ReadAllBytes(deck);
+            GenClass gen = new GenClass { ErrorMessage = "failed", projectpath = project, qpchkvalue = 10 };
+            List<int> progress = new List<int>();
+            gen.processcheck += (sender, e) => progress.Add(e.ProcessCurrentValue);
+            gen.ProcessLiteVersion(deck);
+            Assert.Equal("video", File.ReadAllText(project + "\\clip.wmv"));
+            Assert.Equal("sound", File.ReadAllText(project + "\\voice.wav"));
+            Assert.True(File.Exists(folder + "\\deck_files\\clip.wmv"));
+            Assert.True(File.Exists(folder + "\\deck_files\\voice.wav"));
+            Assert.Equal(1, gen.getVideoFilesCount());
+            Assert.Equal(new[] { "Clip", "" }, gen.getMVFiles());
+            Assert.True(gen.getLinkVideo());
+            Assert.Equal(55, progress[progress.Count - 1]);
+            Assert.Contains(project + "\\clip.wmv", File.ReadAllText(folder + "\\deck_files\\slide0001.html"));
+            Assert.Equal(before, File.ReadAllBytes(deck));
+        }
+
+        [Fact]
+        public void GetPPTVersionParsesTheVersion()
+        {
+            Assert.Equal(14, new GenClass().GetPPTVersion());
+        }
+            [Fact]
+        public void SaveAsHtmlExportsEachSlide()
+        {
+            string folder = Decks.Folder();
+            new GenClass { ErrorMessage = "failed" }.SaveAsHtml(Decks.Make(folder + "\\deck.pptx", Decks.Blank, Decks.Blank));
+            Assert.True(File.Exists(folder + "\\deck.html"));
+            Assert.Equal(new[] { folder + "\\deck_files\\slide0001.html", folder + "\\deck_files\\slide0002.html" },
+                new GenProcess().GetSlides(folder + "\\deck_files"));
+        }
+
+        [Fact]
+        public void AddNavigationPanelAddsTwoSlidesAndABarOnEach()
+        {
+            string folder = Decks.Folder();
+            string deck = Decks.Make(folder + "\\deck.pptx", Decks.Blank, Decks.Blank, Decks.Blank);
+            new GenClass { ErrorMessage = "failed" }.AddNavigationPanel(deck);
+            Assert.Equal(5, new ptcommon().GetSlideCount(deck));
+            for (int i = 1; i <= 5; i++)
+            {
+                string page = File.ReadAllText(folder + "\\deck_files\\slide000" + i + ".html");
+                for (int n = 1; n <= 4; n++)
+                    Assert.Contains("<object id=NavImg" + n + " ", page);
+                Assert.Contains("value=\" " + i + " / 5\"", page);
+            }
+        }
+
+        [Fact]
+        public void DeleteSlidesKeepsTheFirstSlidesUpToEndIndex()
+        {
+            string folder = Decks.Folder();
+            string deck = Decks.Make(folder + "\\deck.pptx", Decks.Blank, Decks.Blank, Decks.Blank, Decks.Blank, Decks.Blank);
+            GenClass gen = new GenClass { ErrorMessage = "failed" };
+            gen.DeleteSlides(deck, 3, 2);
+            Assert.Equal(5, new ptcommon().GetSlideCount(deck));
+            gen.DeleteSlides(deck, 1, 3);
+            Assert.Equal(3, new ptcommon().GetSlideCount(deck));
+        }
+
+        [Fact]
+        public void CheckMediaFindsAMediaShapeOnAnOpenSlide()
+        {
+            string folder = Decks.Folder();
+            string deck = Decks.Make(folder + "\\deck.pptx", Decks.Flash("Movie1", "intro.swf"), Decks.Media("Clip", folder + "\\clip.wmv", false));
+            // The Office enums are embedded in the library (TypeIdentifier), so the test reaches them by reflection.
+            dynamic no = Enum.ToObject(typeof(GenClass).Assembly.GetType("Microsoft.Office.Core.MsoTriState"), 0);
+            dynamic presentation = ((dynamic)new Microsoft.Office.Interop.PowerPoint.Application().Presentations).Open(deck, no, no, no);
+            GenClass gen = new GenClass();
+            Assert.False(gen.CheckMedia(presentation.Slides[1]));
+            Assert.True(gen.CheckMedia(presentation.Slides[2]));
+        }
+
+        [Fact]
+        public void ReadPFileOnADeckUnderFourSlidesThrowsErrorMessage()
+        {
+            string folder = Decks.Folder();
+            string deck = Decks.Make(folder + "\\deck.pptx", Decks.Blank, Decks.Blank, Decks.Blank);
+            Exception error = Assert.Throws<Exception>(() => new GenClass { ErrorMessage = "No quiz slide" }.ReadPFile(deck));
+            Assert.Equal("No quiz slide", error.Message);
+        }
+    }
+}
