@@ -65,7 +65,8 @@ namespace BrisaLix
                     break;
                 }
                 int spos = htmlcontent.Substring(hpos).IndexOf("href=\"");
-                if(spos < 0)
+                // An href past the end of this tag belongs to a later anchor.
+                if(spos < 0 || spos > htmlcontent.Substring(hpos).IndexOf(">"))
                 {
                     // otlhpos tracks the offset into the original text. It is never read, so the
                     // search really runs over the shrinking htmlcontent.
@@ -309,6 +310,8 @@ namespace BrisaLix
         public void SetLiteVersionSCORM(string folder, string[][] flmovies, bool linkVideo, int videofilescnt, List<string> mvf, int scnt)
         {
             mvfiles = mvf;
+            processfolder = folder;
+            VideoFilesCount = videofilescnt;
             string htmlFile = folder + "\\" + "outline.html";
             string htmlcontent = ReadFile(htmlFile);
 
@@ -326,7 +329,7 @@ namespace BrisaLix
                     break;
                 }
                 int spos = htmlcontent.Substring(hpos).IndexOf("href=\"");
-                if (spos < 0)
+                if (spos < 0 || spos > htmlcontent.Substring(hpos).IndexOf(">"))
                 {
                     otlhpos += hpos + 2;
                     htmlcontent = htmlcontent.Substring(hpos + 2);
