@@ -70,6 +70,18 @@ namespace BrisaLix.Tests
         }
 
         [Fact]
+        public void SetLiteVersionSCORMRunsThePagesOwnHandlersAfterTheApiCalls()
+        {
+            string folder = Decks.Folder();
+            new GenClass { ErrorMessage = "failed" }.SaveAsHtml(Decks.Make(folder + "\\deck.pptx", Decks.Blank));
+            string page = folder + "\\deck_files\\slide0001.html";
+            File.WriteAllText(page, File.ReadAllText(page).Replace("<body ", "<body onload=\"LoadSld();\" onunload=\"UnloadSld();\" "));
+            NewProcess().SetLiteVersionSCORM(folder + "\\deck_files", new string[1][], false, 0, new List<string>(), 1);
+            Assert.Contains("<body onload=\"Initialize();LoadSld();\" onunload=\"Terminate();UnloadSld();\" style='background-color:White'>",
+                File.ReadAllText(page));
+        }
+
+        [Fact]
         public void GetSlidesFollowsTheOutlineAndSkipsAnchorsWithoutHref()
         {
             string folder = Decks.Folder();
