@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Presentation;
 using Xunit;
 
 namespace BrisaLix.Tests
@@ -13,6 +16,46 @@ namespace BrisaLix.Tests
             string folder = Decks.Folder();
             Assert.Equal(3, new ptcommon().GetSlideCount(Decks.Make(folder + "\\three.pptx", Decks.Blank, Decks.Blank, Decks.Blank)));
             Assert.Equal(0, new ptcommon().GetSlideCount(Decks.Make(folder + "\\none.pptx")));
+        }
+
+        [Fact]
+        public void ProcessMsoMediaCopiesAndRelinksMediaThatExists()
+        {
+            string folder = Decks.Folder();
+            string media = Decks.Folder();
+            File.WriteAllText(media + "\\clip.wmv", "video");
+            File.WriteAllText(media + "\\voice.wav", "sound");
+            string project = Decks.Folder();
+            string deck = Decks.Make(folder + "\\deck.pptx", Decks.Media("Clip", media + "\\clip.wmv", false),
+                Decks.Media("Voice", media + "\\voice.wav", true), Decks.Media("Gone", media + "\\gone.wmv", false));
+            new ptcommon().ProcessMsoMedia(deck, project);
+            Assert.Equal("video", File.ReadAllText(project + "\\clip.wmv"));
+            Assert.Equal("sound", File.ReadAllText(project + "\\voice.wav"));
+            using (PresentationDocument doc = PresentationDocument.Open(deck, false))
+            {
+                PresentationPart part = doc.PresentationPart;
+                Assert.Equal(new[] { project + "\\clip.wmv", project + "\\voice.wav", media + "\\gone.wmv" },
+                    part.Presentation.SlideIdList.Elements<SlideId>()
+                        .Select(id => ((SlidePart)part.GetPartById(id.RelationshipId)).ExternalRelationships.Single().Uri.OriginalString));
+            }
+        }
+
+        [Fact]
+        public void CheckFlashObjectsJoinsDotMoviesToTheDeckFolder()
+        {
+            string folder = Decks.Folder();
+            File.WriteAllText(folder + "\\intro.swf", "swf");
+            string deck = Decks.Make(folder + "\\deck.pptx", Decks.Flash("Movie1", ".\\intro.swf"),
+                Decks.Flash("Movie2", "C:\\movies\\outro.swf"), Decks.Blank);
+            int slides;
+            bool errflag;
+            string[][] movies = new ptcommon().CheckFlashObjects(deck, out slides, out errflag);
+            Assert.Equal(new[] { new[] { folder + "\\intro.swf" }, new[] { "Movie2:C:\\movies\\outro.swf" }, null }, movies);
+            Assert.Equal(3, slides);
+            Assert.False(errflag);
+
+            new ptcommon().CheckFlashObjects(Decks.Make(folder + "\\gone.pptx", Decks.Flash("Movie1", ".\\gone.swf")), out slides, out errflag);
+            Assert.True(errflag);
         }
 
         [Fact]

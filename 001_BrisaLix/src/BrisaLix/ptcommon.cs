@@ -28,11 +28,8 @@ namespace BrisaLix
             Microsoft.Office.Interop.PowerPoint.Presentation presentation = null;
             try
             {
-                //--- create PowerPoint application using type object (has no problem with old .ppt format)
-                Type PowerPointApplicationType = Type.GetTypeFromCLSID(new Guid("91493441-5A91-11CF-8700-00AA0060263B"));
-                // Created by CLSID instead of the interop class so that old .ppt files open as
-                // well.
-                application = (Microsoft.Office.Interop.PowerPoint.Application)Activator.CreateInstance(PowerPointApplicationType);
+                //--- create PowerPoint application
+                application = new Microsoft.Office.Interop.PowerPoint.Application();
                 presentations = application.Presentations;
             }
             catch
@@ -106,10 +103,8 @@ namespace BrisaLix
                 folder = presentationFile.Substring(0, j);
             }
 
-            //--- create PowerPoint application using type object (has no problem with old .ppt format)
-            Type PowerPointApplicationType = Type.GetTypeFromCLSID(new Guid("91493441-5A91-11CF-8700-00AA0060263B"));
-            Microsoft.Office.Interop.PowerPoint.Application appl = (Microsoft.Office.Interop.PowerPoint.Application)
-                                                                        Activator.CreateInstance(PowerPointApplicationType);
+            //--- create PowerPoint application
+            Microsoft.Office.Interop.PowerPoint.Application appl = new Microsoft.Office.Interop.PowerPoint.Application();
 
             Microsoft.Office.Interop.PowerPoint.Presentations presentations = appl.Presentations;
             Microsoft.Office.Interop.PowerPoint.Presentation presentation = presentations.Open(presentationFile, Microsoft.Office.Core.MsoTriState.msoFalse,
