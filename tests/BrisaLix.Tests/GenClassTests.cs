@@ -18,16 +18,20 @@ namespace BrisaLix.Tests
             Assert.Equal(0, new ptcommon().GetSlideCount(Decks.Make(folder + "\\none.pptx")));
         }
 
+        /// <summary>folder\deck.pptx linking media\clip.wmv and media\voice.wav, which it writes, then the slides in more.</summary>
+        static string MediaDeck(string folder, string media, params Action<SlidePart>[] more)
+        {
+            File.WriteAllText(media + "\\clip.wmv", "video");
+            File.WriteAllText(media + "\\voice.wav", "sound");
+            return Decks.Make(folder + "\\deck.pptx", new[] { Decks.Media("Clip", media + "\\clip.wmv", false),
+                Decks.Media("Voice", media + "\\voice.wav", true) }.Concat(more).ToArray());
+        }
+
         [Fact]
         public void ProcessMsoMediaCopiesAndRelinksMediaThatExists()
         {
-            string folder = Decks.Folder();
-            string media = Decks.Folder();
-            File.WriteAllText(media + "\\clip.wmv", "video");
-            File.WriteAllText(media + "\\voice.wav", "sound");
-            string project = Decks.Folder();
-            string deck = Decks.Make(folder + "\\deck.pptx", Decks.Media("Clip", media + "\\clip.wmv", false),
-                Decks.Media("Voice", media + "\\voice.wav", true), Decks.Media("Gone", media + "\\gone.wmv", false));
+            string folder = Decks.Folder(), media = Decks.Folder(), project = Decks.Folder();
+            string deck = MediaDeck(folder, media, Decks.Media("Gone", media + "\\gone.wmv", false));
             new ptcommon().ProcessMsoMedia(deck, project);
             Assert.Equal("video", File.ReadAllText(project + "\\clip.wmv"));
             Assert.Equal("sound", File.ReadAllText(project + "\\voice.wav"));
@@ -72,13 +76,8 @@ namespace BrisaLix.Tests
         [Fact]
         public void ProcessLiteVersionCopiesAndRelinksMedia()
         {
-            string folder = Decks.Folder();
-            string media = Decks.Folder();
-            File.WriteAllText(media + "\\clip.wmv", "video");
-            File.WriteAllText(media + "\\voice.wav", "sound");
-            string project = Decks.Folder();
-            string deck = Decks.Make(folder + "\\deck.pptx", Decks.Media("Clip", media + "\\clip.wmv", false),
-                Decks.Media("Voice", media + "\\voice.wav", true));
+            string folder = Decks.Folder(), media = Decks.Folder(), project = Decks.Folder();
+            string deck = MediaDeck(folder, media);
             byte[] before = File.ReadAllBytes(deck);
             GenClass gen = new GenClass { ErrorMessage = "failed", projectpath = project, qpchkvalue = 10 };
             List<int> progress = new List<int>();
