@@ -60,7 +60,7 @@ namespace eAuthorLiteApp
 
         /// <summary>
         /// Opens the vendor contact page in Internet Explorer by its fixed install path.
-        /// Process.Start throws if that executable is not present.
+        /// If that executable is not present, a message gives the page's address instead.
         /// </summary>
         void btnC_Click(object sender, System.Windows.RoutedEventArgs e)
         {
@@ -68,9 +68,18 @@ namespace eAuthorLiteApp
             System.Diagnostics.ProcessStartInfo sInfo = new System.Diagnostics.ProcessStartInfo();
             sInfo.FileName = @"C:\Program Files\Internet Explorer\iexplore.exe";
             sInfo.Arguments = "http://www.vendor.example/v.1/index.php/en/contact-us";
-            System.Diagnostics.Process p1 = new System.Diagnostics.Process();
-            p1.StartInfo = sInfo;
-            p1.Start();
+            using (System.Diagnostics.Process p1 = new System.Diagnostics.Process())
+            {
+                p1.StartInfo = sInfo;
+                try
+                {
+                    p1.Start();
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                    MessageBox.Show("The browser could not be started. Contact page: " + sInfo.Arguments);
+                }
+            }
         }
     }
 }
