@@ -52,7 +52,8 @@ namespace BrisaLix.Tests
                     new XDocument(new XElement(ax + "ocx", new XAttribute(XNamespace.Xmlns + "ax", ax),
                         new XAttribute(ax + "classid", "{D27CDB6E-AE6D-11CF-96B8-444553540000}"),
                         new XElement(ax + "ocxPr", new XAttribute(ax + "name", "Movie"), new XAttribute(ax + "value", movie)))).Save(s);
-                slide.Slide.CommonSlideData.Append(new P.ControlList(new P.Control { Name = name, ShapeId = "2", Id = slide.GetIdOfPart(activeX) }));
+                (slide.Slide.CommonSlideData.GetFirstChild<P.ControlList>() ?? slide.Slide.CommonSlideData.AppendChild(new P.ControlList()))
+                    .Append(new P.Control { Name = name, ShapeId = "2", Id = slide.GetIdOfPart(activeX) });
             };
         }
 

@@ -93,6 +93,12 @@ namespace BrisaLix.Tests
             Assert.Equal(55, progress[progress.Count - 1]);
             Assert.Contains(project + "\\clip.wmv", File.ReadAllText(folder + "\\deck_files\\slide0001.html"));
             Assert.Equal(before, File.ReadAllBytes(deck));
+
+            // A count above the deck's two slides scans both.
+            GenClass capped = new GenClass { ErrorMessage = "failed", projectpath = project };
+            capped.processcheck += (sender, e) => { };
+            capped.ProcessLiteVersion(deck, 5);
+            Assert.Equal(new[] { "Clip", "" }, capped.getMVFiles());
         }
 
         [Fact]
@@ -104,8 +110,10 @@ namespace BrisaLix.Tests
         public void SaveAsHtmlExportsEachSlide()
         {
             string folder = Decks.Folder();
-            new GenClass { ErrorMessage = "failed" }.SaveAsHtml(Decks.Make(folder + "\\deck.pptx", Decks.Blank, Decks.Blank));
+            GenClass gen = new GenClass { ErrorMessage = "failed" };
+            gen.SaveAsHtml(Decks.Make(folder + "\\deck.pptx", Decks.Blank, Decks.Blank));
             Assert.True(File.Exists(folder + "\\deck.html"));
+            Assert.Equal("failed", Assert.Throws<Exception>(() => gen.SaveAsHtml(folder + "\\missing.pptx")).Message);
             Assert.Equal(new[] { folder + "\\deck_files\\slide0001.html", folder + "\\deck_files\\slide0002.html" },
                 new GenProcess().GetSlides(folder + "\\deck_files"));
         }

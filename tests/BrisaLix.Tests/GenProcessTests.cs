@@ -24,7 +24,9 @@ namespace BrisaLix.Tests
         {
             string folder = Decks.Folder();
             File.WriteAllText(folder + "\\intro.swf", "swf");
-            string deck = Decks.Make(folder + "\\deck.pptx", Decks.Flash("Movie1", folder + "\\intro.swf"), Decks.Blank);
+            File.WriteAllText(folder + "\\outro.swf", "swf");
+            string deck = Decks.Make(folder + "\\deck.pptx",
+                slide => { Decks.Flash("Movie1", folder + "\\intro.swf")(slide); Decks.Flash("Movie2", folder + "\\outro.swf")(slide); }, Decks.Blank);
             GenClass gen = new GenClass { ErrorMessage = "failed" };
             gen.AddNavigationPanel(deck);
             string[][] movies = gen.CheckFlashObject(deck);
@@ -32,6 +34,7 @@ namespace BrisaLix.Tests
 
             string first = File.ReadAllText(folder + "\\deck_files\\slide0001.html");
             Assert.Contains("<param name=\"movie\" value=\"intro.swf\" />", first);
+            Assert.Contains("<param name=\"movie\" value=\"outro.swf\" />", first);
             Assert.Equal("swf", File.ReadAllText(folder + "\\deck_files\\intro.swf"));
             for (int i = 1; i <= 4; i++)
             {

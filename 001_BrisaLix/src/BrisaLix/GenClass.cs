@@ -132,23 +132,34 @@ namespace BrisaLix
         {
             Microsoft.Office.Interop.PowerPoint.Application app = new Microsoft.Office.Interop.PowerPoint.Application();
             Microsoft.Office.Interop.PowerPoint.Presentations pres = app.Presentations;
-            Microsoft.Office.Interop.PowerPoint.Presentation pptPresentation = pres.Open(presentationFile, MsoTriState.msoFalse, MsoTriState.msoFalse, MsoTriState.msoFalse);
-            int TotalSlide = pptPresentation.Slides.Count;
-            // An empty presentation returns before any slide is touched.
-            if (TotalSlide == 0)
-                return;
-            int qCount = 4;
+            Microsoft.Office.Interop.PowerPoint.Presentation pptPresentation = null;
             try
             {
-                Microsoft.Office.Interop.PowerPoint.Slide qslide = pptPresentation.Slides[qCount++];
-                foreach (Microsoft.Office.Interop.PowerPoint.Shape qshape in qslide.Shapes)
+                pptPresentation = pres.Open(presentationFile, MsoTriState.msoFalse, MsoTriState.msoFalse, MsoTriState.msoFalse);
+                int TotalSlide = pptPresentation.Slides.Count;
+                // An empty presentation returns before any slide is touched.
+                if (TotalSlide == 0)
+                    return;
+                int qCount = 4;
+                try
                 {
-                    string name = qshape.Name;
+                    Microsoft.Office.Interop.PowerPoint.Slide qslide = pptPresentation.Slides[qCount++];
+                    foreach (Microsoft.Office.Interop.PowerPoint.Shape qshape in qslide.Shapes)
+                    {
+                        string name = qshape.Name;
+                    }
+                }
+                catch (Exception e)
+                {
+                    throw new Exception(this.ErrorMessage);
                 }
             }
-            catch (Exception e)
+            finally
             {
-                throw new Exception(this.ErrorMessage);
+                // Every way out, the early return and the errors included, closes the deck and
+                // quits PowerPoint.
+                if (pptPresentation != null) pptPresentation.Close();
+                app.Quit();
             }
         }
         
@@ -175,18 +186,25 @@ namespace BrisaLix
                 app = null;
                 throw new Exception(this.ErrorMessage);
             }
-            Microsoft.Office.Interop.PowerPoint.Presentation pptPresentation = pres.Open(presfile, MsoTriState.msoFalse, MsoTriState.msoFalse, MsoTriState.msoFalse);
-            int TotalSlide = pptPresentation.Slides.Count;
-            if (TotalSlide > endidx)
+            Microsoft.Office.Interop.PowerPoint.Presentation pptPresentation = null;
+            try
             {
-                // Deleting from the end backwards keeps the indexes of the slides still to be
-                // deleted from shifting.
-                for (int i = TotalSlide; i > endidx; i--)
-                    pptPresentation.Slides[i].Delete();
+                pptPresentation = pres.Open(presfile, MsoTriState.msoFalse, MsoTriState.msoFalse, MsoTriState.msoFalse);
+                int TotalSlide = pptPresentation.Slides.Count;
+                if (TotalSlide > endidx)
+                {
+                    // Deleting from the end backwards keeps the indexes of the slides still to be
+                    // deleted from shifting.
+                    for (int i = TotalSlide; i > endidx; i--)
+                        pptPresentation.Slides[i].Delete();
+                }
+                pptPresentation.Save();
             }
-            pptPresentation.Save();
-            pptPresentation.Close();
-            app.Quit();
+            finally
+            {
+                if (pptPresentation != null) pptPresentation.Close();
+                app.Quit();
+            }
             pptPresentation = null;
             app = null;
         }
@@ -223,23 +241,24 @@ namespace BrisaLix
                 app = null;
                 throw new Exception(this.ErrorMessage);
             }
-            Microsoft.Office.Interop.PowerPoint.Presentation pptPresentation = pres.Open(presentationFile, MsoTriState.msoFalse, MsoTriState.msoFalse, MsoTriState.msoFalse);
-            int TotalSlide = pptPresentation.Slides.Count;
-            // With 20 slides and a field value of 5, only slides 1 to 5 are scanned; a value above
-            // the real count makes the indexer throw inside the try, which reaches the catch.
-            if (this.TotalSlide > 0) TotalSlide = this.TotalSlide;
-            Microsoft.Office.Interop.PowerPoint.Slide slide;
-            int i = presentationFile.LastIndexOf('.');
-            string file = presentationFile.Substring(0, i) + ".html";
-            // This first export runs before any link is changed; the SaveAs near the end rewrites
-            // the same .html after relinking.
-            pptPresentation.SaveAs(file, Microsoft.Office.Interop.PowerPoint.PpSaveAsFileType.ppSaveAsHTML,
-                        Microsoft.Office.Core.MsoTriState.msoTriStateMixed);
-            // fval is the divisor for progress, fctr counts finished slides and ppos is the value
-            // reported.
-            int ppos = 0, fval = TotalSlide, fctr = 0;
+            Microsoft.Office.Interop.PowerPoint.Presentation pptPresentation = null;
             try
             {
+                pptPresentation = pres.Open(presentationFile, MsoTriState.msoFalse, MsoTriState.msoFalse, MsoTriState.msoFalse);
+                int TotalSlide = pptPresentation.Slides.Count;
+                // With 20 slides and a field value of 5, only slides 1 to 5 are scanned; a value
+                // above the real count scans every slide.
+                if (this.TotalSlide > 0 && this.TotalSlide < TotalSlide) TotalSlide = this.TotalSlide;
+                Microsoft.Office.Interop.PowerPoint.Slide slide;
+                int i = presentationFile.LastIndexOf('.');
+                string file = presentationFile.Substring(0, i) + ".html";
+                // This first export runs before any link is changed; the SaveAs near the end
+                // rewrites the same .html after relinking.
+                pptPresentation.SaveAs(file, Microsoft.Office.Interop.PowerPoint.PpSaveAsFileType.ppSaveAsHTML,
+                            Microsoft.Office.Core.MsoTriState.msoTriStateMixed);
+                // fval is the divisor for progress, fctr counts finished slides and ppos is the
+                // value reported.
+                int ppos = 0, fval = TotalSlide, fctr = 0;
                 Microsoft.Office.Interop.PowerPoint.Presentation pp = pptPresentation;
                 for (int si = 0; si < TotalSlide; si++)
                 {
@@ -311,7 +330,7 @@ namespace BrisaLix
                 // Closes the presentation and quits PowerPoint before rethrowing, so a failed pass
                 // leaves no running instance; the message joins the original error text and
                 // ErrorMessage.
-                pptPresentation.Close();
+                if (pptPresentation != null) pptPresentation.Close();
                 app.Quit();
                 GC.SuppressFinalize(pptPresentation);
                 GC.SuppressFinalize(app);
@@ -352,10 +371,12 @@ namespace BrisaLix
             }
             catch (Exception err)
             {
-                pptPresentation.Close();
+                if (pptPresentation != null) pptPresentation.Close();
                 app.Quit();
                 throw new Exception(this.ErrorMessage);
             }
+            pptPresentation.Close();
+            app.Quit();
         }
 
         /// <summary>
@@ -540,8 +561,8 @@ namespace BrisaLix
         }
 
         /// <summary>
-        /// Returns the application's version string parsed as a double in the current culture, or 0
-        /// if PowerPoint cannot start or the text does not parse.
+        /// Returns the application's version string parsed as a double with a dot for the decimal
+        /// point, or 0 if PowerPoint cannot start or the text does not parse.
         /// </summary>
         public double GetPPTVersion()
         {
@@ -558,10 +579,11 @@ namespace BrisaLix
             }
             try
             {
-                double ver = Double.Parse(app.Version);
+                double ver = Double.Parse(app.Version, System.Globalization.CultureInfo.InvariantCulture);
                 return ver;
             }
             catch { }
+            finally { app.Quit(); }
             return 0;
         }
         #endregion "General Functions"

@@ -189,7 +189,7 @@ namespace BrisaLix
                 scoretext += "function StoreMAQScoreToLMS(maqscore) { \r\nstoreDataValue(\"cmi.suspend_data\", maqscore);\r\n}\r\n" +
                             "function RetrieveMAQScoreFromLMS() { \r\nvar value = retrieveDataValue(\"cmi.suspend_data\");\r\nreturn value;\r\n}\r\n";
                 scoretext += "function StoreScoreToLMS(score) { \r\nstoreDataValue(\"cmi.score.raw\", score);\r\n}\r\n" +
-                            "function RetrieveScoreFromLMS() { \r\nvar value = retrieveDataValue(\"cmi.score.raw\");\r\n}\r\n";
+                            "function RetrieveScoreFromLMS() { \r\nvar value = retrieveDataValue(\"cmi.score.raw\");\r\nreturn value;\r\n}\r\n";
             }
             // WriteFile uses FileMode.Create, so any existing content of sf is replaced, not
             // appended.
@@ -254,9 +254,9 @@ namespace BrisaLix
             string line = "";
             bool xflag = false;
             string bulletname = "mso-special-format:bullet";
+            string cssname = "";
             while ((line = sr.ReadLine()) != null)
             {
-                string cssname = "";
                 // The rule's property line is expected to follow its ".name" selector line
                 // directly. Only the first line after the selector is checked.
                 if(line.StartsWith("."))
@@ -272,8 +272,7 @@ namespace BrisaLix
                         // Takes the single character right after "mso-special-format:bullet". This
                         // throws if the property ends the line.
                         string bchar = line.Substring(bpos + bulletname.Length, 1);
-                        // cssname is declared inside the loop, so on this line it is always empty.
-                        // Only the bullet character carries information.
+                        // cssname still holds the name from the selector line before.
                         cssIDName.Add(cssname);
                         cssBullets.Add(bchar[0]);
                     }
@@ -553,9 +552,8 @@ namespace BrisaLix
             }
             content = fnstr;
             int fsval = vfile.LastIndexOf(".");
-            // The extension compare is case-sensitive, unlike RestructVideos, so "MP3" falls
-            // through to the video branch.
-            if (vfile.Substring(fsval + 1) == "mp3" || vfile.Substring(fsval + 1) == "wav" || vfile.Substring(fsval + 1) == "wma")
+            // The extension compare ignores case, as RestructVideos does, so "MP3" is audio too.
+            if (vfile.Substring(fsval + 1).ToLower() == "mp3" || vfile.Substring(fsval + 1).ToLower() == "wav" || vfile.Substring(fsval + 1).ToLower() == "wma")
             {
 
                 int dstart = 0;
@@ -747,11 +745,11 @@ namespace BrisaLix
                                 File.Delete(destFilePath);
                             }
                             File.Copy(sourceFilePath, destFilePath);
-                            // The param is inserted just before "</object>". Each later movie
-                            // rebuilds from nfirendswnfcontent, so only the last copied movie's
-                            // param is kept.
+                            // The param is inserted just before "</object>". The next movie
+                            // builds on this text, so every copied movie keeps its param.
                             finadwnfcontent = nfirendswnfcontent.Substring(0, bodystart + odpos + 3 + mid.Length + cdpos) +
                                 "<param name=\"movie\" value=\"" + fileName + "\" />\r\n" + nfirendswnfcontent.Substring(bodystart + odpos + 3 + mid.Length + cdpos);
+                            nfirendswnfcontent = finadwnfcontent;
                         }
                     }
                 }

@@ -84,9 +84,9 @@ namespace BrisaLix
             {
                 if (presentation != null) presentation.Close();
                 // On any failure the deck is closed without saving and PowerPoint is quit, so
-                // earlier relinks in that run are discarded.
+                // earlier relinks in that run are discarded; the error goes on to the caller.
                 application.Quit();
-                return;
+                throw;
             }
 
             if (presentation != null) presentation.Close();
@@ -107,80 +107,88 @@ namespace BrisaLix
             Microsoft.Office.Interop.PowerPoint.Application appl = new Microsoft.Office.Interop.PowerPoint.Application();
 
             Microsoft.Office.Interop.PowerPoint.Presentations presentations = appl.Presentations;
-            Microsoft.Office.Interop.PowerPoint.Presentation presentation = presentations.Open(presentationFile, Microsoft.Office.Core.MsoTriState.msoFalse,
-                                                                                Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoFalse);
-            Microsoft.Office.Interop.PowerPoint.Presentation customp = presentation;
-
-            errflag = false;
-            //-------- loop through all slides in PowerPoint presentation
-            int slidecount = presentation.Slides.Count;
-            slides = slidecount;
-            string[][] filenames = new string[slidecount][];
-            for (int si = 0; si < slidecount; si++)
+            Microsoft.Office.Interop.PowerPoint.Presentation presentation = null;
+            try
             {
-                Microsoft.Office.Interop.PowerPoint.Slide currSlide = customp.Slides[si + 1];
-                int shapecount = currSlide.Shapes.Count;
-                // Sized to the shape count as an upper bound; only the first index entries are
-                // filled and copied out below.
-                string[] fileap = new string[shapecount];
+                presentation = presentations.Open(presentationFile, Microsoft.Office.Core.MsoTriState.msoFalse,
+                                                                                Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoFalse);
+                Microsoft.Office.Interop.PowerPoint.Presentation customp = presentation;
 
-                //-------- loop through all shapes on slide
-                int index = 0;
-                for (int shi = 0; shi < shapecount; shi++)
+                errflag = false;
+                //-------- loop through all slides in PowerPoint presentation
+                int slidecount = presentation.Slides.Count;
+                slides = slidecount;
+                string[][] filenames = new string[slidecount][];
+                for (int si = 0; si < slidecount; si++)
                 {
-                    //-------- get current shape/picture by reference
-                    Microsoft.Office.Interop.PowerPoint.Shape currShape = currSlide.Shapes[shi + 1];
-                    Microsoft.Office.Core.MsoShapeType stype = currShape.Type;
-                    string sname = currShape.Name;
-                    if (currShape.Type == Microsoft.Office.Core.MsoShapeType.msoOLEControlObject)
-                    {
-                        if (currShape.OLEFormat.ProgID.StartsWith("ShockwaveFlash"))
-                        {
-                            if (currShape.OLEFormat.Object.Movie != null)
-                            {
-                                if (currShape.OLEFormat.Object.Movie.StartsWith("."))
-                                {
-                                    // Only a movie path starting with "." is treated as relative:
-                                    // the dot is dropped and the rest is joined to the deck's
-                                    // folder, e.g. ".\clip.swf" beside "C:\decks\a.pptx" gives
-                                    // "C:\decks\clip.swf".
-                                    fileap[index] = folder + currShape.OLEFormat.Object.Movie.Substring(1);
-                                    string fn = folder + currShape.OLEFormat.Object.Movie.Substring(1);
-                                    // Flags the deck when the joined file is absent or the path is
-                                    // not of the ".\name" form, so a movie in a subfolder or
-                                    // written as "..\x" also sets errflag. A one-character Movie
-                                    // of "." throws here.
-                                    if (!File.Exists(fn) || currShape.OLEFormat.Object.Movie.Substring(1, 1) != "\\")
-                                    {
-                                        errflag = true;
-                                    }
-                                }
-                                else
-                                {
-                                    // Movies with any other path are listed as "ShapeName:path"
-                                    // and never set errflag.
-                                    fileap[index] = currShape.Name + ":" + currShape.OLEFormat.Object.Movie;
-                                }
+                    Microsoft.Office.Interop.PowerPoint.Slide currSlide = customp.Slides[si + 1];
+                    int shapecount = currSlide.Shapes.Count;
+                    // Sized to the shape count as an upper bound; only the first index entries are
+                    // filled and copied out below.
+                    string[] fileap = new string[shapecount];
 
-                                index++;
+                    //-------- loop through all shapes on slide
+                    int index = 0;
+                    for (int shi = 0; shi < shapecount; shi++)
+                    {
+                        //-------- get current shape/picture by reference
+                        Microsoft.Office.Interop.PowerPoint.Shape currShape = currSlide.Shapes[shi + 1];
+                        Microsoft.Office.Core.MsoShapeType stype = currShape.Type;
+                        string sname = currShape.Name;
+                        if (currShape.Type == Microsoft.Office.Core.MsoShapeType.msoOLEControlObject)
+                        {
+                            if (currShape.OLEFormat.ProgID.StartsWith("ShockwaveFlash"))
+                            {
+                                if (currShape.OLEFormat.Object.Movie != null)
+                                {
+                                    if (currShape.OLEFormat.Object.Movie.StartsWith("."))
+                                    {
+                                        // Only a movie path starting with "." is treated as relative:
+                                        // the dot is dropped and the rest is joined to the deck's
+                                        // folder, e.g. ".\clip.swf" beside "C:\decks\a.pptx" gives
+                                        // "C:\decks\clip.swf".
+                                        fileap[index] = folder + currShape.OLEFormat.Object.Movie.Substring(1);
+                                        string fn = folder + currShape.OLEFormat.Object.Movie.Substring(1);
+                                        // Flags the deck when the joined file is absent or the path is
+                                        // not of the ".\name" form, so a movie in a subfolder or
+                                        // written as "..\x" also sets errflag. A one-character Movie
+                                        // of "." throws here.
+                                        if (!File.Exists(fn) || currShape.OLEFormat.Object.Movie.Substring(1, 1) != "\\")
+                                        {
+                                            errflag = true;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        // Movies with any other path are listed as "ShapeName:path"
+                                        // and never set errflag.
+                                        fileap[index] = currShape.Name + ":" + currShape.OLEFormat.Object.Movie;
+                                    }
+
+                                    index++;
+                                }
                             }
                         }
                     }
-                }
-                if (index > 0)
-                {
-                    // Slides without any Flash movie keep a null entry, so callers must check each
-                    // element for null before use.
-                    filenames[si] = new string[index];
-                    for (int sli = 0; sli < index; sli++)
+                    if (index > 0)
                     {
-                        filenames[si][sli] = fileap[sli];
+                        // Slides without any Flash movie keep a null entry, so callers must check each
+                        // element for null before use.
+                        filenames[si] = new string[index];
+                        for (int sli = 0; sli < index; sli++)
+                        {
+                            filenames[si][sli] = fileap[sli];
+                        }
                     }
                 }
+                return (filenames);
             }
-            presentation.Close();
-            appl.Quit();
-            return (filenames);
+            finally
+            {
+                // Closing and quitting run on every way out, errors included.
+                if (presentation != null) presentation.Close();
+                appl.Quit();
+            }
         }
 
         /// <summary>
