@@ -99,6 +99,7 @@ namespace BrisaLix.Tests
             capped.processcheck += (sender, e) => { };
             capped.ProcessLiteVersion(deck, 5);
             Assert.Equal(new[] { "Clip", "" }, capped.getMVFiles());
+            Assert.EndsWith("failed", Assert.Throws<Exception>(() => capped.ProcessLiteVersion(folder + "\\missing.pptx")).Message);
         }
 
         [Fact]

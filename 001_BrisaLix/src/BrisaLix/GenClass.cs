@@ -330,9 +330,12 @@ namespace BrisaLix
                 // Closes the presentation and quits PowerPoint before rethrowing, so a failed pass
                 // leaves no running instance; the message joins the original error text and
                 // ErrorMessage.
-                if (pptPresentation != null) pptPresentation.Close();
+                if (pptPresentation != null)
+                {
+                    pptPresentation.Close();
+                    GC.SuppressFinalize(pptPresentation);
+                }
                 app.Quit();
-                GC.SuppressFinalize(pptPresentation);
                 GC.SuppressFinalize(app);
                 throw new Exception(err.Message + this.ErrorMessage);
             }
