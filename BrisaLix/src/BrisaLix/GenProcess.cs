@@ -249,8 +249,8 @@ namespace BrisaLix
         {
             cssIDName = new List<string>();
             cssBullets = new List<char>();
-            string csscontent = processfolder + "\\" + "master03_stylesheet.css";
-            StreamReader sr = new StreamReader(csscontent);
+            string cssfile = processfolder + "\\" + "master03_stylesheet.css";
+            StreamReader sr = new StreamReader(cssfile);
             string line = "";
             bool xflag = false;
             string bulletname = "mso-special-format:bullet";
@@ -291,11 +291,9 @@ namespace BrisaLix
                 byte[] contentbytes = new byte[flength];
                 string content = "";
                 rfs.Read(contentbytes, 0, (int)flength);
-                int j = 0;
                 foreach (byte bit in contentbytes)
                 {
                     content += (char)bit;
-                    j++;
                 }
                 rfs.Close();
             }
@@ -414,16 +412,14 @@ namespace BrisaLix
             {
                 return;
             }
-            string rcontent = ReadFile(sf);
-            string fwonlyconetnt = rcontent;
-            string removedocontent = fwonlyconetnt;
+            string originalcontent = ReadFile(sf);
+            string removedocontent = originalcontent;
             int divstart = -1;
-            removedocontent = fwonlyconetnt;
-            string tcontent = fwonlyconetnt;
+            string tcontent = originalcontent;
             bool fl = true;
             int copos = 0;
             // copos keeps tcontent offsets relative to the full text, so splices made against
-            // fwonlyconetnt land at the right place.
+            // originalcontent land at the right place.
             do
             {
                 divstart = tcontent.IndexOf("<div");
@@ -480,7 +476,7 @@ namespace BrisaLix
                                                     // Each match rebuilds removedocontent from the
                                                     // untouched original, so only the last matching
                                                     // div's change survives.
-                                                    removedocontent = fwonlyconetnt.Substring(0, copos + divstart) + divcontent.Substring(0, ifstart + 11);
+                                                    removedocontent = originalcontent.Substring(0, copos + divstart) + divcontent.Substring(0, ifstart + 11);
                                                     removedocontent += divcontent.Substring(ifstart + 11);
 
                                                 }
@@ -492,7 +488,7 @@ namespace BrisaLix
                                             // Skips the first 5 characters ("<div ") of the
                                             // original tag and gives the div id S1, which the
                                             // generated onclick script targets.
-                                            removedocontent = fwonlyconetnt.Substring(0, copos + divstart) + "<div id=S1 " + divcontent.Substring(5, ifstart + 11 - 5);
+                                            removedocontent = originalcontent.Substring(0, copos + divstart) + "<div id=S1 " + divcontent.Substring(5, ifstart + 11 - 5);
                                             string vcontent = "<![if !ppt]><object\r\n id=S1Movie classid=\"CLSID:05589FA1-C356-11CE-BF01-00AA0055595A\"\r\n" +
                                                 " style='visibility:visible;position:absolute;top:0%;left:0%;width:100.0%;\r\n height:100.0%'>\r\n <param name=AutoStart value=0>\r\n <param name=AutoRewind value=0>\r\n" +
                                                 " <param name=PlayCount value=1>\r\n <param name=FileName value=" + cname + ">\r\n </object>" +
@@ -513,9 +509,7 @@ namespace BrisaLix
                 copos += divstart + 4;
             } while (fl);
 
-            rcontent = removedocontent;
-            fwonlyconetnt = rcontent;
-            WriteFile( sf, rcontent );
+            WriteFile( sf, removedocontent );
         }
 
         /// <summary>
@@ -524,10 +518,9 @@ namespace BrisaLix
         /// </summary>
         void ProcessVideoShapes( string sf, string vfile, bool preview )
         {
-            string rcontent = ReadFile(sf);
-            string nfirendswnfcontent = rcontent;
-            nfirendswnfcontent = SendToBack_Shapes(nfirendswnfcontent, "<v:shape id=\"" + vfile + "\"", vfile);
-            WriteFile(sf, nfirendswnfcontent);
+            string pagecontent = ReadFile(sf);
+            pagecontent = SendToBack_Shapes(pagecontent, "<v:shape id=\"" + vfile + "\"", vfile);
+            WriteFile(sf, pagecontent);
         }
 
         string SendToBack_Shapes( string content, string searchContent, string vfile )
@@ -661,64 +654,63 @@ namespace BrisaLix
         /// </summary>
         void AddLiteVersionSCORM(string sf, bool Eval, string[] flmovies)
         {
-            string rcontent = ReadFile(sf);
-            string nfirendswnfcontent = rcontent;
-            string finadwnfcontent = nfirendswnfcontent;
+            string pagecontent = ReadFile(sf);
+            string editedcontent = pagecontent;
             string bodyinitial = "", bodyterminate = "";
             bodyinitial = "Initialize();";
             bodyterminate = "Terminate();";
             int bodystart = 0;
-            bodystart = nfirendswnfcontent.IndexOf("<body");
+            bodystart = pagecontent.IndexOf("<body");
             if (bodystart >= 0)
             {
-                int onloadpos = nfirendswnfcontent.Substring(bodystart).IndexOf("onload=\"");
+                int onloadpos = pagecontent.Substring(bodystart).IndexOf("onload=\"");
                 if (onloadpos >= 0)
                 {
                     // Prepended inside an existing onload, so Initialize runs before the export's
                     // own handler. 8 is the length of onload=".
-                    finadwnfcontent = nfirendswnfcontent.Substring(0, bodystart + onloadpos + 8) + bodyinitial + nfirendswnfcontent.Substring(bodystart + onloadpos + 8);
+                    editedcontent = pagecontent.Substring(0, bodystart + onloadpos + 8) + bodyinitial + pagecontent.Substring(bodystart + onloadpos + 8);
                 }
                 else
                 {
                     // 5 is the length of "<body". The attribute goes right after the tag name.
-                    finadwnfcontent = nfirendswnfcontent.Substring(0, bodystart + 5) + " onload=\"" + bodyinitial + "\"" + nfirendswnfcontent.Substring(bodystart + 5);
+                    editedcontent = pagecontent.Substring(0, bodystart + 5) + " onload=\"" + bodyinitial + "\"" + pagecontent.Substring(bodystart + 5);
                 }
             }
 
-            nfirendswnfcontent = finadwnfcontent;
+            pagecontent = editedcontent;
             // Positions are searched again because the previous insert moved the text.
-            bodystart = nfirendswnfcontent.IndexOf("<body");
+            bodystart = pagecontent.IndexOf("<body");
             if (bodystart >= 0)
             {
-                int onloadpos = nfirendswnfcontent.Substring(bodystart).IndexOf("onunload=\"");
+                int onloadpos = pagecontent.Substring(bodystart).IndexOf("onunload=\"");
                 if (onloadpos >= 0)
                 {
-                    finadwnfcontent = nfirendswnfcontent.Substring(0, bodystart + onloadpos + 10) + bodyterminate + nfirendswnfcontent.Substring(bodystart + onloadpos + 10);
+                    editedcontent = pagecontent.Substring(0, bodystart + onloadpos + 10) + bodyterminate + pagecontent.Substring(bodystart + onloadpos + 10);
                 }
                 else
                 {
-                    finadwnfcontent = nfirendswnfcontent.Substring(0, bodystart + 5) + " onunload=\"" + bodyterminate + "\" " + nfirendswnfcontent.Substring(bodystart + 5);
+                    editedcontent = pagecontent.Substring(0, bodystart + 5) + " onunload=\"" + bodyterminate + "\" " + pagecontent.Substring(bodystart + 5);
                 }
             }
 
-            nfirendswnfcontent = finadwnfcontent;
-            bodystart = nfirendswnfcontent.IndexOf( "<body" );
+            pagecontent = editedcontent;
+            bodystart = pagecontent.IndexOf( "<body" );
             if ( bodystart >= 0 )
             {
-                int bcpos = nfirendswnfcontent.Substring( bodystart ).IndexOf( "background-color:" );
+                int bcpos = pagecontent.Substring( bodystart ).IndexOf( "background-color:" );
                 if ( bcpos >= 0 )
                 {
-                    int endpos = nfirendswnfcontent.Substring( bodystart ).Substring( bcpos ).IndexOf( "\'" );
+                    int endpos = pagecontent.Substring( bodystart ).Substring( bcpos ).IndexOf( "\'" );
                     if ( endpos >= 0 )
                     {
                         // 17 is the length of "background-color:". The value up to the next single
                         // quote is replaced, so the colour must be followed by a quote.
-                        finadwnfcontent = nfirendswnfcontent.Substring( 0, bodystart + bcpos + 17 ) + "White" + nfirendswnfcontent.Substring( bodystart + bcpos + endpos );
+                        editedcontent = pagecontent.Substring( 0, bodystart + bcpos + 17 ) + "White" + pagecontent.Substring( bodystart + bcpos + endpos );
                     }
                 }
             }
-            nfirendswnfcontent = finadwnfcontent;
-            bodystart = nfirendswnfcontent.IndexOf("<object");
+            pagecontent = editedcontent;
+            bodystart = pagecontent.IndexOf("<object");
             if (bodystart >= 0 && flmovies != null)
             {
                 for (int s1 = 0; s1 < flmovies.Length; s1++)
@@ -727,10 +719,10 @@ namespace BrisaLix
                     // path part may itself contain a drive colon; only the first colon splits.
                     int rpos = flmovies[s1].IndexOf(":");
                     string mid = flmovies[s1].Substring(0, rpos);
-                    int odpos = nfirendswnfcontent.Substring(bodystart).IndexOf("id=" + mid);
+                    int odpos = pagecontent.Substring(bodystart).IndexOf("id=" + mid);
                     if (odpos >= 0)
                     {
-                        int cdpos = nfirendswnfcontent.Substring(bodystart).Substring(odpos + 3 + mid.Length).IndexOf("</object>");
+                        int cdpos = pagecontent.Substring(bodystart).Substring(odpos + 3 + mid.Length).IndexOf("</object>");
                         if (cdpos >= 0)
                         {
                             string sourceFilePath = flmovies[s1].Substring(rpos + 1);
@@ -747,16 +739,15 @@ namespace BrisaLix
                             File.Copy(sourceFilePath, destFilePath);
                             // The param is inserted just before "</object>". The next movie
                             // builds on this text, so every copied movie keeps its param.
-                            finadwnfcontent = nfirendswnfcontent.Substring(0, bodystart + odpos + 3 + mid.Length + cdpos) +
-                                "<param name=\"movie\" value=\"" + fileName + "\" />\r\n" + nfirendswnfcontent.Substring(bodystart + odpos + 3 + mid.Length + cdpos);
-                            nfirendswnfcontent = finadwnfcontent;
+                            editedcontent = pagecontent.Substring(0, bodystart + odpos + 3 + mid.Length + cdpos) +
+                                "<param name=\"movie\" value=\"" + fileName + "\" />\r\n" + pagecontent.Substring(bodystart + odpos + 3 + mid.Length + cdpos);
+                            pagecontent = editedcontent;
                         }
                     }
                 }
             }
-            nfirendswnfcontent = finadwnfcontent;
-            rcontent = nfirendswnfcontent;
-            string fwonlyconetnt = rcontent;
+            pagecontent = editedcontent;
+            string workcontent = pagecontent;
 
             bool fl = true;
             int miter = 0;
@@ -766,26 +757,25 @@ namespace BrisaLix
             int chkcopos = 0;
             do
             {
-                int opos = fwonlyconetnt.IndexOf("<object");
+                int opos = workcontent.IndexOf("<object");
                 if (opos < 0)
                 {
                     break;
                 }
-                int epos = fwonlyconetnt.Substring(opos).IndexOf("</object>");
+                int epos = workcontent.Substring(opos).IndexOf("</object>");
                 if (epos < 0)
                 {
                     chkcopos += opos + 8;
-                    fwonlyconetnt = fwonlyconetnt.Substring(opos + 8);
+                    workcontent = workcontent.Substring(opos + 8);
                     continue;
                 }
-                string finalcont = fwonlyconetnt.Substring(opos, epos + 9);
                 // Nav objects must appear in order NavImg1..NavImg4. A later one found first is
                 // skipped and never matched.
-                int epos1 = fwonlyconetnt.Substring(opos, epos).IndexOf("id=NavImg" + (miter + 1).ToString());
+                int epos1 = workcontent.Substring(opos, epos).IndexOf("id=NavImg" + (miter + 1).ToString());
                 if (epos1 < 0)
                 {
                     chkcopos += opos + 8;
-                    fwonlyconetnt = fwonlyconetnt.Substring(opos + 8);
+                    workcontent = workcontent.Substring(opos + 8);
                     continue;
                 }
                 string finimgstr = "";
@@ -818,28 +808,26 @@ namespace BrisaLix
                 {
                     break;
                 }
-                fwonlyconetnt = fwonlyconetnt.Substring(opos + 8);
+                workcontent = workcontent.Substring(opos + 8);
                 chkcopos += opos + 8;
             } while (fl);
 
-            fwonlyconetnt = nfirendswnfcontent;
+            workcontent = pagecontent;
             int lengths = 0;
             // Inserts are made in ascending order, and lengths shifts each later position by the
             // text already added.
             for (int s1 = 0; s1 < miter; s1++)
             {
-                fwonlyconetnt = fwonlyconetnt.Substring(0, rpinsertpos[s1] + lengths) + rpinsertstr[s1] + fwonlyconetnt.Substring(rpinsertpos[s1] + lengths);
+                workcontent = workcontent.Substring(0, rpinsertpos[s1] + lengths) + rpinsertstr[s1] + workcontent.Substring(rpinsertpos[s1] + lengths);
                 lengths += rpinsertstr[s1].Length;
             }
-            nfirendswnfcontent = fwonlyconetnt;
+            pagecontent = workcontent;
 
-            nfirendswnfcontent = RemoveObjects(nfirendswnfcontent, 4, "NavImg");
+            pagecontent = RemoveObjects(pagecontent, 4, "NavImg");
 
-            fwonlyconetnt = nfirendswnfcontent;
             string scripts = "<script src=\"../scripts/APIWrapper.js\"></script>\r\n<script src=\"../scripts/courseFunctions.js\"></script>\r\n";
-            string scriptwonfcontent = AddScripts(fwonlyconetnt, scripts);
-            fwonlyconetnt = scriptwonfcontent;
-            WriteFile(sf, scriptwonfcontent);
+            string scriptedcontent = AddScripts(pagecontent, scripts);
+            WriteFile(sf, scriptedcontent);
         }
 
         /// <summary>
@@ -895,18 +883,18 @@ namespace BrisaLix
         /// </summary>
         string AddScripts(string rcontent, string scriptcontent)
         {
-            string nfurcoconetnt = rcontent;
-            int headpos = nfurcoconetnt.IndexOf("<head");
+            string content = rcontent;
+            int headpos = content.IndexOf("<head");
             if (headpos >= 0)
             {
-                int endpos = nfurcoconetnt.Substring(headpos).IndexOf(">");
+                int endpos = content.Substring(headpos).IndexOf(">");
                 if (endpos >= 0)
                 {
-                    nfurcoconetnt = nfurcoconetnt.Substring(0, headpos + endpos + 1) + scriptcontent + nfurcoconetnt.Substring(headpos + endpos + 1);
+                    content = content.Substring(0, headpos + endpos + 1) + scriptcontent + content.Substring(headpos + endpos + 1);
 
                 }
             }
-            return nfurcoconetnt;
+            return content;
         }
         /// <summary>
         /// Reads bytes one per char, which is Latin-1 style. Multibyte UTF-8 text becomes several
