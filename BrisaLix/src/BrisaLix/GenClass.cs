@@ -95,7 +95,7 @@ namespace BrisaLix
         /// When positive, this caps how many slides ProcessLiteVersion scans; only the two-argument
         /// overload sets it.
         /// </summary>
-        int TotalSlide = 0; bool qef = false;
+        int SlideLimit = 0; bool qef = false;
 
         /// <summary>
         /// Wraps the value in QuizProcessCheckArgs and raises processcheck on the calling thread,
@@ -103,9 +103,9 @@ namespace BrisaLix
         /// </summary>
         public void Onprocesscheck(int pvalue)
         {
-            var threadParameters = new QuizProcessCheckArgs();
-            threadParameters.ProcessCurrentValue = pvalue;
-            processcheck(this, threadParameters);
+            var args = new QuizProcessCheckArgs();
+            args.ProcessCurrentValue = pvalue;
+            processcheck(this, args);
         }
         public GenClass()
         {
@@ -215,7 +215,7 @@ namespace BrisaLix
         /// </summary>
         public void ProcessLiteVersion(string presentationFile, int totalslide)
         {
-            this.TotalSlide = totalslide;
+            this.SlideLimit = totalslide;
             ProcessLiteVersion(presentationFile);
         }
 
@@ -248,7 +248,7 @@ namespace BrisaLix
                 int TotalSlide = pptPresentation.Slides.Count;
                 // With 20 slides and a field value of 5, only slides 1 to 5 are scanned; a value
                 // above the real count scans every slide.
-                if (this.TotalSlide > 0 && this.TotalSlide < TotalSlide) TotalSlide = this.TotalSlide;
+                if (this.SlideLimit > 0 && this.SlideLimit < TotalSlide) TotalSlide = this.SlideLimit;
                 Microsoft.Office.Interop.PowerPoint.Slide slide;
                 int i = presentationFile.LastIndexOf('.');
                 string file = presentationFile.Substring(0, i) + ".html";
@@ -259,10 +259,9 @@ namespace BrisaLix
                 // fval is the divisor for progress, fctr counts finished slides and ppos is the
                 // value reported.
                 int ppos = 0, fval = TotalSlide, fctr = 0;
-                Microsoft.Office.Interop.PowerPoint.Presentation pp = pptPresentation;
                 for (int si = 0; si < TotalSlide; si++)
                 {
-                    slide = pp.Slides[si + 1];
+                    slide = pptPresentation.Slides[si + 1];
                     int sCount = slide.Shapes.Count;
                     for (int shi = 0; shi < sCount; shi++)
                     {
@@ -282,7 +281,6 @@ namespace BrisaLix
                                 string f1 = projectpath + "\\" + name.Substring(j + 1);
                                 shape.LinkFormat.SourceFullName = f1;
                                 int i1 = presentationFile.LastIndexOf('.');
-                                string outdir = presentationFile.Substring(0, i1) + "_files";
                                 string f2 = presentationFile.Substring(0, i1) + "_files\\" + name.Substring(j + 1);
                                 vidlist.Add(f1);
                                 vdlist.Add(f2);
@@ -414,10 +412,9 @@ namespace BrisaLix
             string[][] alist = new string[TotalSlide][];
             try
             {
-                Microsoft.Office.Interop.PowerPoint.Presentation pp = pptPresentation;
                 for (int i = 0; i < TotalSlide; i++)
                 {
-                    slide = pp.Slides[i + 1];
+                    slide = pptPresentation.Slides[i + 1];
                     int sCount = slide.Shapes.Count;
                     // Sized to the shape count as an upper bound and later trimmed to the j
                     // entries actually found.
@@ -426,10 +423,7 @@ namespace BrisaLix
                     for (int si = 0; si < sCount; si++)
                     {
                         Microsoft.Office.Interop.PowerPoint.Shape shape = slide.Shapes[si + 1];
-                        MsoShapeType t = shape.Type;
-                        string vn = shape.Name;
-                        MsoShapeType sp = shape.Type;
-                        if (sp == MsoShapeType.msoOLEControlObject)
+                        if (shape.Type == MsoShapeType.msoOLEControlObject)
                         {
                             if (shape.OLEFormat.ProgID.StartsWith("ShockwaveFlash"))
                             {
@@ -439,7 +433,7 @@ namespace BrisaLix
                                 // are skipped.
                                 if (movObj.GetType().InvokeMember("Movie", BindingFlags.GetProperty, null, movObj, null) != null)
                                 {
-                                    alist1[j] = (string)(shape.Name + ":" + movObj.GetType().InvokeMember("Movie", BindingFlags.GetProperty, null, movObj, null));
+                                    alist1[j] = shape.Name + ":" + movObj.GetType().InvokeMember("Movie", BindingFlags.GetProperty, null, movObj, null);
                                     j++;
                                 }
                             }
@@ -495,20 +489,18 @@ namespace BrisaLix
             int TotalSlide = pptPresentation.Slides.Count;
             try
             {
-                Microsoft.Office.Interop.PowerPoint.Presentation pp = pptPresentation;
                 // Add inserts at the given index, so with 5 slides the first call inserts at 5 and
                 // the second at 6; the original last slide ends up as slide 7 and TotalSlide
                 // becomes 7.
-                pp.Slides.Add(TotalSlide++, Microsoft.Office.Interop.PowerPoint.PpSlideLayout.ppLayoutText);
-                pp.Slides.Add(TotalSlide++, Microsoft.Office.Interop.PowerPoint.PpSlideLayout.ppLayoutText);
+                pptPresentation.Slides.Add(TotalSlide++, Microsoft.Office.Interop.PowerPoint.PpSlideLayout.ppLayoutText);
+                pptPresentation.Slides.Add(TotalSlide++, Microsoft.Office.Interop.PowerPoint.PpSlideLayout.ppLayoutText);
                 Microsoft.Office.Interop.PowerPoint.Slide slide;
                 // Each slide gets a transparent full-width label at y 515, a page label at x 340,
                 // and four 20 by 20 image controls named NavImg1 to NavImg4 at x 300, 400, 280 and
                 // 420.
                 for (int si = 0; si < TotalSlide; si++)
                 {
-                    slide = pp.Slides[si + 1];
-                    int sCount = slide.Shapes.Count;
+                    slide = pptPresentation.Slides[si + 1];
                     Microsoft.Office.Interop.PowerPoint.Shape shape = slide.Shapes.AddOLEObject(0, 515, 740, 30, "Forms.Label.1", null, MsoTriState.msoFalse, null, 0, null);
                     shape.OLEFormat.Object.Caption = "";
                     shape.OLEFormat.Object.BackStyle = 0;
@@ -529,7 +521,7 @@ namespace BrisaLix
                 }
                 // Saving writes the added slides and controls into the source file, so each later
                 // call adds another two slides and another set of controls.
-                pp.Save();
+                pptPresentation.Save();
                 int i = presentationFile.LastIndexOf('.');
                 string htmlFile = presentationFile.Substring(0, i) + ".html";
                 // The old export is removed so the new SaveAs writes a fresh file.

@@ -17,12 +17,6 @@ namespace BrisaLix
     {
         public void ProcessMsoMedia(string presentationFile, string projfolder)
         {
-            int j = presentationFile.LastIndexOf("\\");
-            if (j >= 0)
-            {
-                string folder = presentationFile.Substring(0, j);
-            }
-
             Microsoft.Office.Interop.PowerPoint.Application application = null;
             Microsoft.Office.Interop.PowerPoint.Presentations presentations;
             Microsoft.Office.Interop.PowerPoint.Presentation presentation = null;
@@ -45,12 +39,11 @@ namespace BrisaLix
                 presentation = presentations.Open(presentationFile, Microsoft.Office.Core.MsoTriState.msoFalse,
                     Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoFalse);
 
-                Microsoft.Office.Interop.PowerPoint.Presentation custompres = presentation;
                 int slidecount = presentation.Slides.Count;
                 for (int si = 0; si < slidecount; si++)
                 {
                     // PowerPoint collections are 1-based, hence si + 1 and shi + 1.
-                    Microsoft.Office.Interop.PowerPoint.Slide slide = custompres.Slides[si + 1];
+                    Microsoft.Office.Interop.PowerPoint.Slide slide = presentation.Slides[si + 1];
                     int shapecount = slide.Shapes.Count;
                     for (int shi = 0; shi < shapecount; shi++)
                     {
@@ -112,7 +105,6 @@ namespace BrisaLix
             {
                 presentation = presentations.Open(presentationFile, Microsoft.Office.Core.MsoTriState.msoFalse,
                                                                                 Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoFalse);
-                Microsoft.Office.Interop.PowerPoint.Presentation customp = presentation;
 
                 errflag = false;
                 //-------- loop through all slides in PowerPoint presentation
@@ -121,7 +113,7 @@ namespace BrisaLix
                 string[][] filenames = new string[slidecount][];
                 for (int si = 0; si < slidecount; si++)
                 {
-                    Microsoft.Office.Interop.PowerPoint.Slide currSlide = customp.Slides[si + 1];
+                    Microsoft.Office.Interop.PowerPoint.Slide currSlide = presentation.Slides[si + 1];
                     int shapecount = currSlide.Shapes.Count;
                     // Sized to the shape count as an upper bound; only the first index entries are
                     // filled and copied out below.
@@ -133,8 +125,6 @@ namespace BrisaLix
                     {
                         //-------- get current shape/picture by reference
                         Microsoft.Office.Interop.PowerPoint.Shape currShape = currSlide.Shapes[shi + 1];
-                        Microsoft.Office.Core.MsoShapeType stype = currShape.Type;
-                        string sname = currShape.Name;
                         if (currShape.Type == Microsoft.Office.Core.MsoShapeType.msoOLEControlObject)
                         {
                             if (currShape.OLEFormat.ProgID.StartsWith("ShockwaveFlash"))
