@@ -93,7 +93,7 @@ namespace eAuthorLiteApp
 
             this.topwindows = new Window[15];
             // The main window always takes slot 0 of topwindows.
-            this.topwindows[topwindowcount++] = (Window)this;
+            this.topwindows[topwindowcount++] = this;
             common = new BrisaLix.ptcommon();
             IsDemo = true;
 
@@ -299,7 +299,6 @@ namespace eAuthorLiteApp
             }
             for (int i = 0; i < files.Length; i++)
             {
-                string fn = files[i].Name;
                 // Overwrite is on, so re-publishing into the same folder replaces the shared files
                 // each time.
                 files[i].CopyTo(pubfolder + "\\" + files[i].Name, true);
@@ -315,7 +314,6 @@ namespace eAuthorLiteApp
             }
             for (int i = 0; i < files.Length; i++)
             {
-                string fn = files[i].Name;
                 files[i].CopyTo(pubfolder + "\\" + files[i].Name, true);
             }
 
@@ -329,7 +327,6 @@ namespace eAuthorLiteApp
             }
             for (int i = 0; i < files.Length; i++)
             {
-                string fn = files[i].Name;
                 files[i].CopyTo(pubfolder + "\\" + files[i].Name, true);
             }
 
@@ -343,7 +340,6 @@ namespace eAuthorLiteApp
             }
             for (int i = 0; i < files.Length; i++)
             {
-                string fn = files[i].Name;
                 files[i].CopyTo(pubfolder + "\\" + files[i].Name, true);
             }
 
@@ -357,7 +353,6 @@ namespace eAuthorLiteApp
             }
             for (int i = 0; i < files.Length; i++)
             {
-                string fn = files[i].Name;
                 files[i].CopyTo(pubfolder + "\\" + files[i].Name, true);
             }
 
@@ -371,7 +366,6 @@ namespace eAuthorLiteApp
             }
             for (int i = 0; i < files.Length; i++)
             {
-                string fn = files[i].Name;
                 files[i].CopyTo(pubfolder + "\\" + files[i].Name, true);
             }
         }
@@ -524,14 +518,14 @@ namespace eAuthorLiteApp
             progressGrid.Visibility = System.Windows.Visibility.Visible;
             this.updatePbDelegate = new UpdateProgressBarDelegate(progressBar.SetValue);
             this.updatePbTxtDelegate = new UpdateProgressBarTextDelegate(progresstblk.SetValue);
-            bool FlagConFain = false;
+            bool ConversionFailed = false;
             try
             {
                 this.Publish();
             }
             catch (Exception ex)
             {
-                FlagConFain = true;
+                ConversionFailed = true;
                 string ErrorOccur = "Error in Conversion to SCORM 2004!";
                 if (this.IsDebug == true)
                 {
@@ -617,7 +611,7 @@ namespace eAuthorLiteApp
             // "...\Publish_deck_a\deck_a.pptx" gives "...\Publish_deck_a\deck_a.zip". The success
             // message depends on that file existing.
             newfilename = destpptfile.Substring(0, destpptfile.LastIndexOf(".") + 1) + "zip";
-            if (FlagConFain == false)
+            if (ConversionFailed == false)
             {
                 if (System.IO.File.Exists(newfilename))
                 {
@@ -703,10 +697,9 @@ namespace eAuthorLiteApp
             // This only stops the finalizer of objGenClick from running, and it does nothing else.
             GC.SuppressFinalize(objGenClick);
 
-            System.Windows.Controls.TreeViewItem mainItem = (System.Windows.Controls.TreeViewItem)(maintvItem);
 
 
-            string maintitle = mainItem.Header.ToString();
+            string maintitle = maintvItem.Header.ToString();
 
             //manifest xml
             string manifestdata = "";
@@ -864,7 +857,7 @@ namespace eAuthorLiteApp
             string content = oldcontent;
             sr.Close();
             bool flag = true;
-            List<string> bgjCs = new List<string>();
+            List<string> foundfiles = new List<string>();
             int cnt = 0;
             while (flag)
             {
@@ -897,7 +890,7 @@ namespace eAuthorLiteApp
                         // collected.
                         if (File.Exists(fcstr))
                         {
-                            bgjCs.Add(sft);
+                            foundfiles.Add(sft);
                         }
                         content = content.Substring(fpos + 7);
                         cnt = cnt + fpos + 7;
@@ -913,7 +906,7 @@ namespace eAuthorLiteApp
                     break;
                 }
             }
-            return bgjCs.ToArray();
+            return foundfiles.ToArray();
         }
 
         /// <summary>
