@@ -107,7 +107,8 @@ namespace BrisaLix.Tests
         {
             Assert.Equal(14, new GenClass().GetPPTVersion());
         }
-            [Fact]
+
+        [Fact]
         public void SaveAsHtmlExportsEachSlide()
         {
             string folder = Decks.Folder();
